@@ -27,6 +27,7 @@ namespace SYRINEX
         /// </summary>
         static void Main(string[] args)
         {
+            XmlConfigurator.Configure();
 
             if (log.IsInfoEnabled) log.Info("Program Start");
 
