@@ -346,8 +346,8 @@ public class SYRINEXAsc
 
         // This is the directory of the executing assembly as a local path. The watermark logo is
         // loaded from it, not from the working directory.
-        sAppPath = new System.Uri(Path.GetDirectoryName(
-           System.Reflection.Assembly.GetExecutingAssembly().CodeBase)).LocalPath;
+        sAppPath = Path.GetDirectoryName(new System.Uri(
+           System.Reflection.Assembly.GetExecutingAssembly().CodeBase).LocalPath);
         
         FileName = filepath;
         
