@@ -188,6 +188,7 @@ public class SYRINEXAsc
             FitForeGraph=false;
 			ActFitForeGraph=false;
 			ResGraph = false;	
+			ActResGraph = false;
 
 			for (int i = 0; i < sCmdLine.Length; i++)
 			{
@@ -237,6 +238,11 @@ public class SYRINEXAsc
 
 					case "-R":
 						ResGraph = true;
+						SelGraph = true;
+						break;
+
+					case "-AR":
+						ActResGraph = true;
 						SelGraph = true;
 						break;
 
@@ -1769,7 +1775,7 @@ public class SYRINEXAsc
             }
         }
 
-        if (!SelGraph || (SelGraph && ResGraph))
+        if (!SelGraph || (SelGraph && (ResGraph || ActResGraph)))
         {
 			string graphFile = Path.Combine(sPath, SeriesName + "ActRes" + ".png");
 			if (mvarModelp[5] > 0 && NoOfPoints > 0)
