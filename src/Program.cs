@@ -368,13 +368,12 @@ namespace SYRINEX
             long iFileNo = 0;
             string sinFile;
             Stopwatch stopWatch = new Stopwatch();
+            System.IO.StreamReader file = null;
 
             try
             {
                 stopWatch.Start();
-                // If an exception is thrown while reading, Close is skipped and the reader is left
-                // open.
-                System.IO.StreamReader file = new System.IO.StreamReader(sListFile);
+                file = new System.IO.StreamReader(sListFile);
                 while ((sinFile = file.ReadLine()) != null)
                 {
 
@@ -420,6 +419,11 @@ namespace SYRINEX
                 Console.WriteLine("An error occured, details to follow:\n\n" + e.ToString());
                 if (log.IsInfoEnabled) log.Info("An error occured, details to follow:", e);
                 return false;
+            }
+            finally
+            {
+                if (file != null)
+                    file.Close();
             }
             return true;
         }

@@ -47,6 +47,17 @@ namespace SYRINEX.Tests
         }
 
         [Fact]
+        public void FlatForecastAloneIsDrawn()
+        {
+            AscFile.Write(folder, "flat.asc", AscFile.Lines("FLAT", Enumerable.Repeat(50.0, 24).ToArray(), 6));
+
+            var run = Syrinex.Run(folder, folder, "flat.asc", "-f");
+
+            Assert.DoesNotContain("An error occured", run.Output);
+            Assert.True(File.Exists(Path.Combine(folder, "flatFore.png")));
+        }
+
+        [Fact]
         public void NoGraphsAndNoLimitsSwitchesLeaveChartsOut()
         {
             Assert.Empty(ChartsFor("-ng"));

@@ -114,6 +114,24 @@ namespace SYRINEX.Tests
         }
 
         [Fact]
+        public void DecimalPointsAreReadUnderACommaLocale()
+        {
+            AscFile.Write(folder, "dec.asc", AscFile.Lines("SALES", AscFile.Spiked().Select(v => v + 0.5).ToArray(), 6));
+            string locale = System.Environment.GetEnvironmentVariable("LC_ALL");
+            System.Environment.SetEnvironmentVariable("LC_ALL", "de_DE.UTF-8");
+            try
+            {
+                Syrinex.Run(folder, folder, "dec.asc", "-ng");
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable("LC_ALL", locale);
+            }
+
+            Assert.Contains("<td>11</td><td>Pulse</td><td>179.5</td>", File.ReadAllText(Path.Combine(folder, "dec.HTM")));
+        }
+
+        [Fact]
         public void FutureValuesAreReadOnlyForTypesOneToThree()
         {
             foreach (var type in new[] { "1", "4" })

@@ -594,6 +594,7 @@ public class SYRINEXAsc
             {
                 Console.WriteLine(e.ToString());
                 log.Info("An error occured, details to follow:", e);
+                return false;
             } 
             finally 
             {
@@ -651,7 +652,7 @@ public class SYRINEXAsc
     }
 
     /// <summary>
-    /// This reads at most 21 bytes of row i, stopping at the first zero byte, and decodes them as
+    /// This reads at most 22 bytes of row i, stopping at the first zero byte, and decodes them as
     /// ASCII. For example, a row holding "SALES" followed by zeros yields "SALES".
     /// </summary>
     static void getName(byte [,]name, int i, string [] sname)
@@ -660,7 +661,7 @@ public class SYRINEXAsc
         System.Text.Encoding enc = System.Text.Encoding.ASCII; 
         byte[] sBytes = new byte[MAX_SERIESNAMELENGTH];
         int scnt=0;
-        for (int t = 0; (t < (MAX_SERIESNAMELENGTH-1) && (name[i,t] != '\0')); t++)
+        for (int t = 0; (t < MAX_SERIESNAMELENGTH && (name[i,t] != '\0')); t++)
         {
             sBytes[t] = name[i,t];
             scnt++;
@@ -740,14 +741,15 @@ public class SYRINEXAsc
 
 	/// <summary>
 	/// This returns 0 for null, empty or unparsable text. TryParse leaves rtn at 0 when parsing
-	/// fails.
+	/// fails. A point is the decimal separator whatever the machine's locale.
 	/// </summary>
 	private double CheckValueDbl(string str)
 	{
 		double rtn = 0;
 		if (!String.IsNullOrEmpty (str))
 		{
-			double.TryParse(str, out rtn);
+			double.TryParse(str, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands,
+				System.Globalization.CultureInfo.InvariantCulture, out rtn);
 			return rtn;
 		} 
 		else 
@@ -1420,17 +1422,6 @@ public class SYRINEXAsc
 				if (tminf < tmin)
 					tmin = tminf;
 
-				// This widens only the forecast range, which is used by the forecast-only image
-				// below. The range for this image was already set above. Because this step sits
-				// inside this branch, it runs only when this image is drawn.
-				if (tminf == tmaxf)
-				{
-					if (tminf == 0)
-						tmaxf = tmaxf + 1;
-					else
-						tminf = tminf - 1;
-				}
-
 				chart.ChartAreas[0].AxisY.Minimum = tmin;
 				chart.ChartAreas[0].AxisY.Maximum = tmax;
 				chart.ChartAreas[0].AxisY.LabelStyle.Format = "N";
@@ -1452,6 +1443,16 @@ public class SYRINEXAsc
                 }
 
 			}
+        }
+
+        // This widens only the forecast range, which is used by the forecast images below. The
+        // range of the image above was already set, and this step runs whichever images are drawn.
+        if (tminf == tmaxf)
+        {
+            if (tminf == 0)
+                tmaxf = tmaxf + 1;
+            else
+                tminf = tminf - 1;
         }
 
         if (!SelGraph || (SelGraph && ForeGraph))
@@ -1877,8 +1878,14 @@ public class SYRINEXAsc
 			}
         }
 
-        // The reference is dropped so the next call builds a fresh chart.
+        // The chart and the fonts given to it are released, and the reference is dropped so the
+        // next call builds a fresh chart.
         seriesActuals = null;
+        cht_title.Font.Dispose();
+        tm_name.Font.Dispose();
+        chartArea1.AxisX.LabelStyle.Font.Dispose();
+        chartArea1.AxisY.LabelStyle.Font.Dispose();
+        chart.Dispose();
         chart = null;
     }
 
@@ -2021,7 +2028,7 @@ public class SYRINEXAsc
 
     // The identity matrix is kept except for the alpha scale at [3,3]. The other channels pass
     // through unchanged.
-    cmat[3, 3] = (256 - alpha); // the watermark is opaque to the degree specified by alpha
+    cmat[3, 3] = alpha / 256; // the watermark is opaque to the degree specified by alpha, out of 256
 
     attributes.SetColorMatrix(cmat);
     /************/
@@ -2072,6 +2079,7 @@ public class SYRINEXAsc
             img.Height,
                GraphicsUnit.Pixel,
                attributes);
+        attributes.Dispose();
 	}
     }
 
