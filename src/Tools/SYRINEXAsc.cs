@@ -837,11 +837,11 @@ public class SYRINEXAsc
         // sPath = Selected Directory
         
         /*******Graphs************/
-        int Observations = retDataprop[0] - 1;
+        int LastSeries = retDataprop[0] - 1;
         int NoOfPoints = 0;
         int initPlot = 0;
         int ObservationCount = 0;
-        int MarginPoints = 0;
+        int LabelInterval = 0;
         int iHistIdxStart = 0;
         int iHistPoints = 0;
         // account for additional months
@@ -902,17 +902,17 @@ public class SYRINEXAsc
         if (MaxSno == MinSno) MinSno =0 ;   // avoid getting the same value
         if (MaxSno == 0) MaxSno = 1;    // just to avoid no graph scaling
 
-        double MaxForecast = fitData[0];
-        double MinForecast = fitData[0];
+        double MaxFit = fitData[0];
+        double MinFit = fitData[0];
 
         for (int i = 0; i < NoOfPoints; i++)
         {
 
-            if (fitData[i] > MaxForecast) MaxForecast = fitData[i];
-            if (fitData[i] < MinForecast) MinForecast = fitData[i];
+            if (fitData[i] > MaxFit) MaxFit = fitData[i];
+            if (fitData[i] < MinFit) MinFit = fitData[i];
         };
 
-        if (MaxForecast == 0) MaxForecast = 1;
+        if (MaxFit == 0) MaxFit = 1;
 
 
         double MaxCleanSno = cleanData[0];
@@ -971,24 +971,24 @@ public class SYRINEXAsc
         // beyond that one label per 1/16 of the points. For example, 48 points give 48 / 16 = 3.
         if (NoOfPoints <= 10)
         {
-            MarginPoints = 1;
+            LabelInterval = 1;
         }
         else
             if (NoOfPoints <= 20)
             {
-                MarginPoints = 2;
+                LabelInterval = 2;
             }
         else
             if (NoOfPoints <= 30)
             {
-                MarginPoints = 3;
+                LabelInterval = 3;
             }
         else
-                MarginPoints = (NoOfPoints / 16);
+                LabelInterval = (NoOfPoints / 16);
 
         chartArea1.AxisX.IntervalOffsetType = DateTimeIntervalType.Days;
         chartArea1.AxisX.IntervalAutoMode = IntervalAutoMode.FixedCount;
-        chartArea1.AxisX.Interval = (float)MarginPoints;
+        chartArea1.AxisX.Interval = (float)LabelInterval;
         chartArea1.AxisX.MajorGrid.LineColor = SYRINEXChartConfig.GridColor;
         chartArea1.AxisY.MajorGrid.LineColor = SYRINEXChartConfig.GridColor;
         chartArea1.AxisX.MinorGrid.LineColor = SYRINEXChartConfig.GridColor;
@@ -1004,10 +1004,10 @@ public class SYRINEXAsc
         chart.ChartAreas.Add(chartArea1);
 
         // The actuals series is named after the series, and every later lookup of it goes through
-        // retDataName[Observations]. A series named "Forecast", "Lower", "Upper", "Cleansed Data",
+        // retDataName[LastSeries]. A series named "Forecast", "Lower", "Upper", "Cleansed Data",
         // "Fitted Data" or "Residuals" would clash with the fixed series added below.
         Series seriesActuals = new Series();
-        seriesActuals.Name = retDataName[Observations];
+        seriesActuals.Name = retDataName[LastSeries];
         seriesActuals.Color = SYRINEXChartConfig.ColorActuals;
         seriesActuals.BorderWidth = SYRINEXChartConfig.BorderWidth;
         seriesActuals.BorderDashStyle = ChartDashStyle.Solid;
@@ -1022,9 +1022,9 @@ public class SYRINEXAsc
         
 		chart.Series.Add(seriesActuals);
 
-        chart.Series[retDataName[Observations]].Points.DataBindXY(g_Labels, snData);
+        chart.Series[retDataName[LastSeries]].Points.DataBindXY(g_Labels, snData);
         // market the interventions
-        WriteInterventionLabels(chart, retDataName[Observations]);
+        WriteInterventionLabels(chart, retDataName[LastSeries]);
         
         // end Actuals
         
@@ -1385,8 +1385,8 @@ public class SYRINEXAsc
 
 				chart.Titles[SeriesName].Text = " Actuals & Forecast - " + (seriesActuals.Name);
 
-				chart.Series[retDataName[Observations]].Enabled = true;
-				chart.Series[retDataName[Observations]].IsVisibleInLegend = true;
+				chart.Series[retDataName[LastSeries]].Enabled = true;
+				chart.Series[retDataName[LastSeries]].IsVisibleInLegend = true;
 				chart.Series["Forecast"].Enabled = true;
 				chart.Series["Forecast"].BorderWidth = SYRINEXChartConfig.BorderWidth;
 				chart.Series["Forecast"].IsVisibleInLegend = true;
@@ -1514,8 +1514,8 @@ public class SYRINEXAsc
 
 				chart.Series["Cleansed Data"].Enabled = true;
 				chart.Series["Cleansed Data"].IsVisibleInLegend = true;
-				chart.Series[retDataName[Observations]].Enabled = true;
-				chart.Series[retDataName[Observations]].IsVisibleInLegend = true;
+				chart.Series[retDataName[LastSeries]].Enabled = true;
+				chart.Series[retDataName[LastSeries]].IsVisibleInLegend = true;
 				tmax = snData[0];
 				tmin = snData[0];
 
@@ -1564,8 +1564,8 @@ public class SYRINEXAsc
 
 				chart.Series["Fitted Data"].Enabled = true;
 				chart.Series["Fitted Data"].IsVisibleInLegend = true;
-				chart.Series[retDataName[Observations]].Enabled = true;
-				chart.Series[retDataName[Observations]].IsVisibleInLegend = true;
+				chart.Series[retDataName[LastSeries]].Enabled = true;
+				chart.Series[retDataName[LastSeries]].IsVisibleInLegend = true;
 				tmax = snData[0];
 				tmin = snData[0];
 
@@ -1573,10 +1573,10 @@ public class SYRINEXAsc
 					tmax = MaxSno;
 				if (MinSno < tmin)
 					tmin = MinSno;
-				if (MaxForecast > tmax)
-					tmax = MaxForecast;
-				if (MinForecast < tmin)
-					tmin = MinForecast;
+				if (MaxFit > tmax)
+					tmax = MaxFit;
+				if (MinFit < tmin)
+					tmin = MinFit;
 				chart.ChartAreas[0].AxisY.Minimum = tmin;
 				chart.ChartAreas[0].AxisY.Maximum = tmax;
 				chart.ChartAreas[0].AxisY.LabelStyle.Format = "N";
@@ -1612,8 +1612,8 @@ public class SYRINEXAsc
 
 				chart.Series["Fitted Data"].Enabled = true;
 				chart.Series["Fitted Data"].IsVisibleInLegend = true;
-				chart.Series[retDataName[Observations]].Enabled = true;
-				chart.Series[retDataName[Observations]].IsVisibleInLegend = true;
+				chart.Series[retDataName[LastSeries]].Enabled = true;
+				chart.Series[retDataName[LastSeries]].IsVisibleInLegend = true;
 				chart.Series["Forecast"].Enabled = true;
 				chart.Series["Forecast"].IsVisibleInLegend = true;
 				if (!NoLimits)
@@ -1628,14 +1628,14 @@ public class SYRINEXAsc
 
 				if (MaxSno > tmax)
 					tmax = MaxSno;
-				if (MaxForecast > tmax)
-					tmax = MaxForecast;
+				if (MaxFit > tmax)
+					tmax = MaxFit;
 				if (tmaxf > tmax)
 					tmax = tmaxf;
 				if (MinSno < tmin)
 					tmin = MinSno;
-				if (MinForecast < tmin)
-					tmin = MinForecast;
+				if (MinFit < tmin)
+					tmin = MinFit;
 				if (tminf < tmin)
 					tmin = tminf;
 				chart.ChartAreas[0].AxisY.Minimum = tmin;
@@ -1675,8 +1675,8 @@ public class SYRINEXAsc
                 
                 chart.Series["Fitted Data"].Enabled = true;
                 chart.Series["Fitted Data"].IsVisibleInLegend = true;
-                chart.Series[retDataName[Observations]].Enabled = true;
-                chart.Series[retDataName[Observations]].IsVisibleInLegend = true;
+                chart.Series[retDataName[LastSeries]].Enabled = true;
+                chart.Series[retDataName[LastSeries]].IsVisibleInLegend = true;
                 chart.Series["Forecast"].Enabled = true;
                 chart.Series["Forecast"].IsVisibleInLegend = true;
 
@@ -1685,14 +1685,14 @@ public class SYRINEXAsc
 
                 if (MaxSno > tmax)
                     tmax = MaxSno;
-                if (MaxForecast > tmax)
-                    tmax = MaxForecast;
+                if (MaxFit > tmax)
+                    tmax = MaxFit;
                 if (tmaxf > tmax)
                     tmax = tmaxf;
                 if (MinSno < tmin)
                     tmin = MinSno;
-                if (MinForecast < tmin)
-                    tmin = MinForecast;
+                if (MinFit < tmin)
+                    tmin = MinFit;
                 if (tminf < tmin)
                     tmin = tminf;
                 chart.ChartAreas[0].AxisY.Minimum = tmin;
@@ -1745,12 +1745,12 @@ public class SYRINEXAsc
                 tmaxfit = fitData[0];
                 tminfit = fitData[0];
 
-                if (MaxForecast > tmaxfit)
-                    tmaxfit = MaxForecast;
+                if (MaxFit > tmaxfit)
+                    tmaxfit = MaxFit;
                 if (tmaxf > tmaxfit)
                     tmaxfit = tmaxf;
-                if (MinForecast < tminfit)
-                    tminfit = MinForecast;
+                if (MinFit < tminfit)
+                    tminfit = MinFit;
                 if (tminf < tminfit)
                     tminfit = tminf;
                 chart.ChartAreas[0].AxisY.Minimum = tminfit;
@@ -1787,8 +1787,8 @@ public class SYRINEXAsc
 
 				GraphDisableSeries(chart);
 
-				chart.Series[retDataName[Observations]].Enabled = true;
-				chart.Series[retDataName[Observations]].IsVisibleInLegend = true;
+				chart.Series[retDataName[LastSeries]].Enabled = true;
+				chart.Series[retDataName[LastSeries]].IsVisibleInLegend = true;
 				chart.Series["Residuals"].Enabled = true;
 				chart.Series["Residuals"].IsVisibleInLegend = true;
 
