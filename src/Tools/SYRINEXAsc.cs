@@ -840,7 +840,7 @@ public class SYRINEXAsc
         int LastSeries = retDataprop[0] - 1;
         int NoOfPoints = 0;
         int initPlot = 0;
-        int ObservationCount = 0;
+        int StartYear = 0;
         int LabelInterval = 0;
         int iHistIdxStart = 0;
         int iHistPoints = 0;
@@ -939,12 +939,12 @@ public class SYRINEXAsc
 
         if (MaxRes == 0) MaxRes = 1;
 
-        int bComb = 0;
+        int StartPeriod = 0;
 
         // This converts observation MargPlot to its period and year, so the history labels start
         // at the first plotted point. Note that the out parameters arrive as year, then period.
-        ConvertObservationToYearPeriod(mvarDataprop[2], mvarDataprop[3], mvarDataprop[1], MargPlot, out ObservationCount, out bComb);
-        MakeLabels(ObservationCount, bComb, mvarDataprop[1], NoOfPoints, g_Labels);
+        ConvertObservationToYearPeriod(mvarDataprop[2], mvarDataprop[3], mvarDataprop[1], MargPlot, out StartYear, out StartPeriod);
+        MakeLabels(StartYear, StartPeriod, mvarDataprop[1], NoOfPoints, g_Labels);
 
         chart = new Chart();
         chart.PostPaint += new EventHandler<ChartPaintEventArgs>(chart_PostPaint);
@@ -1033,7 +1033,7 @@ public class SYRINEXAsc
         {
 
             int iTotal = mvarModelp[0];
-            int b1 =0, b2 = 0;
+            int iForeYear =0, iForePeriod = 0;
 
             double[] dOrig = new double[iTotal];
             double[] dLower = new double[iTotal];
@@ -1051,8 +1051,8 @@ public class SYRINEXAsc
             }
             
             // Forecast labels start at the observation after the last one in the file's history.
-            ConvertObservationToYearPeriod(mvarDataprop[2], mvarDataprop[3], mvarDataprop[1], (mvarDataprop[4]+1), out b1, out b2);
-            MakeLabels(b1, b2, mvarDataprop[1], iTotal, g_fLabels);
+            ConvertObservationToYearPeriod(mvarDataprop[2], mvarDataprop[3], mvarDataprop[1], (mvarDataprop[4]+1), out iForeYear, out iForePeriod);
+            MakeLabels(iForeYear, iForePeriod, mvarDataprop[1], iTotal, g_fLabels);
             
 
             // FORE
@@ -1064,26 +1064,26 @@ public class SYRINEXAsc
             } 
 
 
-            Series seriesFord = new Series();
-            seriesFord.Name = "Forecast";
-            seriesFord.Color = SYRINEXChartConfig.ColorForecasts;
-            seriesFord.BorderWidth = SYRINEXChartConfig.BorderWidth;
-            seriesFord.BorderDashStyle = ChartDashStyle.Solid;
-            seriesFord.ChartType = SeriesChartType.Line;
-            seriesFord.XValueType = ChartValueType.String;
-            seriesFord.MarkerSize = 4;
-            seriesFord.MarkerStyle = MarkerStyle.Circle;
+            Series seriesFore = new Series();
+            seriesFore.Name = "Forecast";
+            seriesFore.Color = SYRINEXChartConfig.ColorForecasts;
+            seriesFore.BorderWidth = SYRINEXChartConfig.BorderWidth;
+            seriesFore.BorderDashStyle = ChartDashStyle.Solid;
+            seriesFore.ChartType = SeriesChartType.Line;
+            seriesFore.XValueType = ChartValueType.String;
+            seriesFore.MarkerSize = 4;
+            seriesFore.MarkerStyle = MarkerStyle.Circle;
             
-            seriesFord.MarkerBorderColor = SYRINEXChartConfig.ColorForecasts;
-            seriesFord.MarkerBorderWidth = 1;
+            seriesFore.MarkerBorderColor = SYRINEXChartConfig.ColorForecasts;
+            seriesFore.MarkerBorderWidth = 1;
             
-            seriesFord.EmptyPointStyle.BorderWidth = 0;
+            seriesFore.EmptyPointStyle.BorderWidth = 0;
 
-			seriesFord.EmptyPointStyle.MarkerStyle = MarkerStyle.None;
+			seriesFore.EmptyPointStyle.MarkerStyle = MarkerStyle.None;
             
 			// Every optional series is added disabled and hidden from the legend. Each output
 			// chart below switches on only the series it needs.
-			chart.Series.Add(seriesFord);
+			chart.Series.Add(seriesFore);
             chart.Series["Forecast"].Enabled = false;
             chart.Series["Forecast"].IsVisibleInLegend = false;
 
@@ -1293,18 +1293,18 @@ public class SYRINEXAsc
         {
             log.Debug("Setup Residuals Series Modelp[5] > 0");
 
-            Series seriesThree = new Series();
-            seriesThree.Name = "Residuals";
-            seriesThree.Color = SYRINEXChartConfig.ColorResiduals;
-            seriesThree.BorderWidth = SYRINEXChartConfig.BorderWidth;
-            seriesThree.BorderDashStyle = ChartDashStyle.Solid;
-            seriesThree.ChartType = SeriesChartType.Line;
-            seriesThree.XValueType = ChartValueType.String;
-            seriesThree.MarkerSize = 4;
-            seriesThree.MarkerStyle = MarkerStyle.Circle;
-            seriesThree.MarkerBorderColor = SYRINEXChartConfig.ColorResiduals;
-            seriesThree.MarkerBorderWidth = 1;
-            chart.Series.Add(seriesThree);
+            Series seriesRes = new Series();
+            seriesRes.Name = "Residuals";
+            seriesRes.Color = SYRINEXChartConfig.ColorResiduals;
+            seriesRes.BorderWidth = SYRINEXChartConfig.BorderWidth;
+            seriesRes.BorderDashStyle = ChartDashStyle.Solid;
+            seriesRes.ChartType = SeriesChartType.Line;
+            seriesRes.XValueType = ChartValueType.String;
+            seriesRes.MarkerSize = 4;
+            seriesRes.MarkerStyle = MarkerStyle.Circle;
+            seriesRes.MarkerBorderColor = SYRINEXChartConfig.ColorResiduals;
+            seriesRes.MarkerBorderWidth = 1;
+            chart.Series.Add(seriesRes);
             
             chart.Series["Residuals"].Points.DataBindXY(g_Labels, resData);
             chart.Series["Residuals"].Enabled = false;
