@@ -74,7 +74,7 @@ public class SYRINEXAsc
 	private string[] retDataName = new string[250];
 
     private string[] m_CurFilePath = new string[255];
-    private string[] mvarLabel = new string[10000];
+    private string[] mvarLabel = new string[MAX_NOB];
     private string sTempSeriesName = "";
     
 
@@ -1994,7 +1994,7 @@ public class SYRINEXAsc
 		if (sender is ChartArea)
 		{
             Image img =  Image.FromFile(Path.Combine(sAppPath, sLogoFile));
-            CreateWaterMark(img, 10, Color.White, 200, MAX_SERIES, e);
+            CreateWaterMark(img, 10, Color.White, 200, 150, e);
             img.Dispose();
 		}
 	}
