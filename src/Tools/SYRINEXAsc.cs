@@ -175,8 +175,6 @@ public class SYRINEXAsc
     { 
 		set 
 		{
-			string [] sCmdLine = value;
-
             SelGraph = false;	
 			NoInterventions = false;
 			NoLimits = false;
@@ -190,9 +188,9 @@ public class SYRINEXAsc
 			ResGraph = false;	
 			ActResGraph = false;
 
-			for (int i = 0; i < sCmdLine.Length; i++)
+			for (int i = 0; i < value.Length; i++)
 			{
-				switch(sCmdLine[i].ToUpper())
+				switch(value[i].ToUpper())
 				{
                 
 					case "-NI": 
@@ -691,7 +689,7 @@ public class SYRINEXAsc
         // therefore keep the values read from the file. makeMSGraph relies on both copies: it
         // compares mvarDataprop[4] with retDataprop[4].
         Array.Copy(mvarDataprop, 0, retDataprop, 0, 8);
-        Array.Copy(mvarHistData, 0, retHistdata, 0, (int)histpts);
+        Array.Copy(mvarHistData, 0, retHistdata, 0, histpts);
 
         // Instruct the Engine to forecast our dataset
         Array.Clear(mvarModel, 0, mvarModel.Length);
@@ -988,7 +986,7 @@ public class SYRINEXAsc
 
         chartArea1.AxisX.IntervalOffsetType = DateTimeIntervalType.Days;
         chartArea1.AxisX.IntervalAutoMode = IntervalAutoMode.FixedCount;
-        chartArea1.AxisX.Interval = (float)LabelInterval;
+        chartArea1.AxisX.Interval = LabelInterval;
         chartArea1.AxisX.MajorGrid.LineColor = SYRINEXChartConfig.GridColor;
         chartArea1.AxisY.MajorGrid.LineColor = SYRINEXChartConfig.GridColor;
         chartArea1.AxisX.MinorGrid.LineColor = SYRINEXChartConfig.GridColor;
