@@ -191,10 +191,10 @@ namespace SYRINEX
                 if (System.IO.Directory.Exists(sCtrlPath))
                 { // get the syrinex file list
 
-                    string[] imgFiles = Directory.GetFiles(sCtrlPath, "*.syrinex");
+                    string[] syrinexFiles = Directory.GetFiles(sCtrlPath, "*.syrinex");
                     // copy each "syrinex" file to the destination directory
 
-                    foreach (string s in imgFiles)
+                    foreach (string s in syrinexFiles)
                     {
                         // get the base file name
                         sBasename = Path.GetFileName(s);
@@ -383,7 +383,6 @@ namespace SYRINEX
                     }
                     else
                     {
-                        var ascfile = new SYRINEXAsc();
                         Console.WriteLine("===========================\n");
                         if (log.IsInfoEnabled) log.Info("===========================");
 
